@@ -156,7 +156,7 @@ namespace OMipSolverLibrary
                 // 1 Solver Sınıfının Referansını Ekliyorum 38. sayfa
                 LpSolve.Init(dllPath);
                 // 2 Model oluşturuyorum
-                lp = LpSolve.make_lp(0, 0); // oluşturulan modelde başlangıçta 0 adet kolon ve 0 adet satır var
+                lp = LpSolve.make_lp(0, asIngNames.Length); // oluşturulan modelde başlangıçta her hammadde için bir kolon ve 0 adet satır var
 
                 // Model oluşturulamadıysa
                 if (lp == null)
@@ -187,7 +187,7 @@ namespace OMipSolverLibrary
                         if (anIngPrice[i1] != 0)
                         {
                             adRows.Add(anIngPrice[i1]);
-                            araKolons.Add(i1);
+                            araKolons.Add(i1 + 1);
                         }
                     }
                     // Dizileri oluşturuyorum
@@ -273,11 +273,11 @@ namespace OMipSolverLibrary
                         lp.set_col_name(i + 1, asIngNames[i]);
                         if (isLpOMip[i].Equals(0))
                         {
-                            lp.set_binary(i, false);
+                            lp.set_binary(i + 1, false);
                         }
                         else if (isLpOMip[i].Equals(1))
                         {
-                            lp.set_binary(i, true);
+                            lp.set_binary(i + 1, true);
                             // Set when any ingredient is binary, so that presolve is turned on
                             // only for integer models.
                             nKatsayi = 1;
@@ -350,13 +350,13 @@ namespace OMipSolverLibrary
                     j = 0;
                     for (i = 0; i < duals.Length; i++)
                     {
-                        if (i < lp.Ncolumns)
+                        if (i > lp.Nrows)
                         {
-                            sb.Append(lp.get_col_name(i) + ": " + duals[i].ToString() + ",");
+                            sb.Append(lp.get_col_name(++j) + ": " + duals[i].ToString() + ",");
                         }
                         else
                         {
-                            sb.Append(lp.get_row_name(++j) + ": " + duals[i].ToString() + ",");
+                            sb.Append(lp.get_row_name(i) + ": " + duals[i].ToString() + ",");
                         }
                     }
                     sGimFdg = sb.ToString();
@@ -369,16 +369,16 @@ namespace OMipSolverLibrary
                     upper = new double[lp.Ncolumns + lp.Nrows + 1];
                     lp.get_sensitivity_rhs(duals, bound, upper);
                     j = 0;
-                    for (i = 0; i < duals.Length; i++)
+                    for (i = 0; i < duals.Length - 1; i++)
                     {
-                        if (i < lp.Ncolumns)
+                        if (i >= lp.Nrows)
                         {
-                            sb.Append(lp.get_col_name(i) + ": " + duals[i].ToString() + ", " +
+                            sb.Append(lp.get_col_name(++j) + ": " + duals[i].ToString() + ", " +
                                 bound[i].ToString() + ", " + upper[i].ToString() + ";");
                         }
                         else
                         {
-                            sb.Append(lp.get_row_name(++j) + ": " + duals[i].ToString() + ", " +
+                            sb.Append(lp.get_row_name(i + 1) + ": " + duals[i].ToString() + ", " +
                                 bound[i].ToString() + ", " + upper[i].ToString() + ";");
                         }
                     }
