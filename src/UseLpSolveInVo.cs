@@ -136,7 +136,8 @@ namespace OMipSolverLibrary
         }
         /// <summary>
         /// Returns 0 on success, 1 if no model could be created and 2 if the solver did not report
-        /// an optimal result. All SetData calls must come before this one.
+        /// an optimal result or an error stopped the run. All SetData calls must come before this
+        /// one.
         /// </summary>
         public int DoCalcLp()
         {
@@ -164,6 +165,7 @@ namespace OMipSolverLibrary
                     // Mesaj yaz
                     sResMess = "Yeni model oluşturulamıyor...";
                     ret = 1;
+                    return ret;
                 }
 
                 // Model oluşturuldu ise
@@ -238,21 +240,21 @@ namespace OMipSolverLibrary
 
                             if (anRhs[x,1].Equals(0) && anRhs[x,2] > 0)
                             {
-                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.LE,
+                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.GE,
                                     0); // 0 yazmamızın sebebi üst sınır olacak
                                         // alt sınır RHS ye yazdığımızdan dolayı
-                                lp.set_upbo(x, anRhs[x, 3]);
+                                lp.set_rh_range(x + 1, anRhs[x, 3]);
                             }
                             else if(anRhs[x,1] > 0 && anRhs[x,2] > 0)
                             {
-                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.LE,
+                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.GE,
                                     anRhs[x,2]);
-                                lp.set_upbo(x, anRhs[x,3]);
+                                lp.set_rh_range(x + 1, anRhs[x,3] - anRhs[x,2]);
                             }
                             else if (anRhs[x,1] > 0 && anRhs[x,2].Equals(0))
                             {
-                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.LE,
-                                    anRhs[x,2]);
+                                lp.add_constraintex(araKolon.Length, adRow, araKolon, lpsolve_constr_types.GE,
+                                    anRhs[x,1]);
                             }
                             else if(anRhs[x,1].Equals(0) && anRhs[x,2].Equals(0))
                             {
@@ -386,13 +388,15 @@ namespace OMipSolverLibrary
                     sb.Clear();
                 }
 
-                // Frees the native model. It is reached only when no exception occurs.
+                // Frees the native model. After an exception the catch below frees it.
                 lp.delete_lp();
 
             }
-            catch (error e)
+            catch (Exception e)
             {
                 sResMess = "Error code: " + e.ToString() + ", " + e.Message;
+                ret = 2;
+                if (lp != null) lp.delete_lp();
             }
 
             // The value is also available through Ret() and, on failure, the reason through

@@ -98,7 +98,7 @@ namespace LpSolveDotNet
         public bool set_row_name(int row, string name) { return Native<IndexNameSet>("set_row_name")(lp, row, name) != 0; }
         public bool set_col_name(int column, string name) { return Native<IndexNameSet>("set_col_name")(lp, column, name) != 0; }
         public bool set_binary(int column, bool must_be_bin) { return Native<IndexBoolSet>("set_binary")(lp, column, (byte)(must_be_bin ? 1 : 0)) != 0; }
-        public bool set_upbo(int column, double value) { return Native<IndexRealSet>("set_upbo")(lp, column, value) != 0; }
+        public bool set_rh_range(int row, double deltavalue) { return Native<IndexRealSet>("set_rh_range")(lp, row, deltavalue) != 0; }
         public bool add_constraintex(int count, double[] row, int[] colno, lpsolve_constr_types constr_type, double rh)
         {
             return Native<ConstraintAdd>("add_constraintex")(lp, count, row, colno, (int)constr_type, rh) != 0;

@@ -25,11 +25,11 @@ namespace OMipSolverLibrary.Tests
             return solver;
         }
 
-        // The README's sample: corn, soybean meal and wheat for 100 units at 16 protein and at most 70 corn.
+        // The README's sample: corn, soybean meal and wheat for 100 units, at least 16 protein and at most 70 corn.
         private static UseLpSolveInVo Sample()
         {
             return Load("Corn]Soybean meal]Wheat", "2 5 3", "Total]Protein]Corn limit",
-                "1 1 1;0.09 0.44 0.12;1 0 0", "1 100 0 0;1 16 0 0;0 1 70 1000", "0 0 0");
+                "1 1 1;0.09 0.44 0.12;1 0 0", "1 100 0 0;0 16 0 0;0 0 1 70", "0 0 0");
         }
 
         [Fact]
@@ -41,12 +41,17 @@ namespace OMipSolverLibrary.Tests
             Assert.Equal("268.125", solver.GetObjValue());
             Assert.Equal("Corn: 70,Soybean meal: 19.0625,Wheat: 10.9375,", solver.GetIngResults());
             Assert.Equal("Total: 100,Protein: 16,Corn limit: 70,", solver.GetRhsResults());
+
+            // Corn between 60 and 70: the range keeps the same mix.
+            solver.SetData6("1 100 0 0;0 16 0 0;0 1 60 70");
+            Assert.Equal(0, solver.DoCalcLp());
+            Assert.Equal("Corn: 70,Soybean meal: 19.0625,Wheat: 10.9375,", solver.GetIngResults());
         }
 
         [Fact]
         public void BinaryIngredientTakesWholeValue()
         {
-            UseLpSolveInVo solver = Load("A]B", "1 3", "Total]Alim", "1 1;1 0", "1 2.5 0 0;0 1 2 1000", "0 1");
+            UseLpSolveInVo solver = Load("A]B", "1 3", "Total]Alim", "1 1;1 0", "1 2.5 0 0;0 0 1 2", "0 1");
 
             Assert.Equal(0, solver.DoCalcLp());
             Assert.Equal("4.5", solver.GetObjValue());
@@ -56,7 +61,7 @@ namespace OMipSolverLibrary.Tests
         [Fact]
         public void InfeasibleModelReportsFailureAndKeepsEarlierResults()
         {
-            UseLpSolveInVo solver = Load("A]B", "1 3", "Total]Alim", "1 1;1 0", "1 2.5 0 0;0 1 2 1000", "0 0");
+            UseLpSolveInVo solver = Load("A]B", "1 3", "Total]Alim", "1 1;1 0", "1 2.5 0 0;0 0 1 2", "0 0");
             Assert.Equal(0, solver.DoCalcLp());
 
             // A + B = 2.5 and A = 3 leaves no B >= 0.
@@ -67,8 +72,14 @@ namespace OMipSolverLibrary.Tests
             Assert.Equal("3.5", solver.GetObjValue());
             Assert.Equal("A: 2,B: 0.5,", solver.GetIngResults());
 
+            // Too few kinds stops the run with an error code and the reason.
+            solver.SetData6("1 2.5 0 0;0 0 1 2");
+            solver.SetData7("0");
+            Assert.Equal(2, solver.DoCalcLp());
+            Assert.StartsWith("Error code: System.IndexOutOfRangeException", solver.GetResMess());
+
             // The earlier error code does not block the next run.
-            solver.SetData6("1 2.5 0 0;0 1 2 1000");
+            solver.SetData7("0 0");
             Assert.Equal(0, solver.DoCalcLp());
         }
 
