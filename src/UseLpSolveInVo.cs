@@ -26,7 +26,7 @@ namespace OMipSolverLibrary
         private double objval;
         private string sIngRes;
         private string sRhsRes;
-        private string sGimFdg;
+        private string sDualRes;
         private string sShdPrc;
         private string sResMess;
 
@@ -361,7 +361,7 @@ namespace OMipSolverLibrary
                             sb.Append(lp.get_row_name(i) + ": " + duals[i].ToString() + ",");
                         }
                     }
-                    sGimFdg = sb.ToString();
+                    sDualRes = sb.ToString();
                     sb.Clear();
 
                     // 10 Çözümde elde edilen sonqqqqqqöuçu duyarlılık analizi ve Gölge Fiyat (fark maliyet)
@@ -431,7 +431,7 @@ namespace OMipSolverLibrary
         }
         public string GetDualResults()
         {
-            return sGimFdg;
+            return sDualRes;
         }
 
         [Serializable]
