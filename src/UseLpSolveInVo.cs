@@ -43,7 +43,6 @@ namespace OMipSolverLibrary
         private int[] isLpOMip;
 
         private string[] aAra;
-        List<string> lstOfNames;
         string[][] multiArray;
 
         public UseLpSolveInVo()
@@ -64,16 +63,14 @@ namespace OMipSolverLibrary
         {
             // Names are separated by ']' and not by spaces, so a name may contain spaces. A
             // trailing ']' yields an extra empty name.
-            lstOfNames = new List<string>(sIngNames.Split(']'));
-            asIngNames = lstOfNames.ToArray();
+            asIngNames = sIngNames.Split(']');
         }
 
         public void SetData3(string sIngPrices)
         {
             // Prices are separated by single spaces, so two spaces in a row give an empty item and
             // double.Parse throws. Parsing uses the current culture's decimal separator.
-            lstOfNames = new List<string>(sIngPrices.Split(' '));
-            aAra = lstOfNames.ToArray();
+            aAra = sIngPrices.Split(' ');
             anIngPrice = new double[aAra.Length];
             for (int i = 0; i < aAra.Length; i++)
             {
@@ -83,8 +80,7 @@ namespace OMipSolverLibrary
 
         public void SetData4(string sNutNames)
         {
-            lstOfNames = new List<string>(sNutNames.Split(']'));
-            asNutNames = lstOfNames.ToArray();
+            asNutNames = sNutNames.Split(']');
         }
 
         public void SetData5(string sMatrix)
@@ -126,8 +122,7 @@ namespace OMipSolverLibrary
         {
             // One integer per ingredient: 0 leaves it continuous and 1 marks it binary. Any other
             // value leaves it unchanged.
-            lstOfNames = new List<string>(sLpOMip.Split(' '));
-            aAra = lstOfNames.ToArray();
+            aAra = sLpOMip.Split(' ');
             isLpOMip = new int[aAra.Length];
             for (int i = 0; i < aAra.Length; i++)
             {
