@@ -359,7 +359,7 @@ namespace OMipSolverLibrary
                     sDualRes = sb.ToString();
                     sb.Clear();
 
-                    // 10 Çözümde elde edilen sonqqqqqqöuçu duyarlılık analizi ve Gölge Fiyat (fark maliyet)
+                    // 10 Çözümde elde edilen sonuçu duyarlılık analizi ve Gölge Fiyat (fark maliyet)
                     // hakkında bilgi almak için elde ediyorum
                     duals = new double[lp.Ncolumns + lp.Nrows + 1];
                     bound = new double[lp.Ncolumns + lp.Nrows + 1];
